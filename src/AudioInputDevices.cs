@@ -22,6 +22,37 @@ namespace DraleTix
         }
 
         /// <summary>
+        /// Get the names of the audio input devices currently installed, ready and valid, up to
+        /// eight; the video device list is built first, as IsValidAudioDevice reads it.
+        /// </summary>
+        /// <param name="rebuild">true to force the rebuilding of the list of all names</param>
+        /// <returns>the names of the installed devices</returns>
+        public static unsafe StringCollection GetAudioDevices(bool rebuild)
+        {
+            VideoInputDevices.GetVideoDevices(false);
+            if (devNameList != null && !rebuild)
+                return devNameList;
+
+            for (int i = 0; i < audioInDevMonikerCount; i++)
+            {
+                audioInDevMonikerList[i]->Release();
+                audioInDevMonikerList[i] = null;
+            }
+            audioInDevMonikerCount = 0;
+            devNameList = new StringCollection();
+
+            foreach (DsDevice* device in DsDevice.GetDevicesOfCat("audio"))
+            {
+                string name = device->GetFriendlyName();
+                if (audioInDevMonikerCount < audioInDevMonikerList.Length && IsValidAudioDevice(name) && AddUniqueDevName(name))
+                    audioInDevMonikerList[audioInDevMonikerCount++] = device;
+                else
+                    device->Release();
+            }
+            return devNameList;
+        }
+
+        /// <summary>
         /// Adds devName to the shared name list, suffixing "#1", "#2"... until unique, e.g. a
         /// second "Mic" becomes "Mic#1". Returns false, adding nothing, while the list is null.
         /// </summary>

@@ -30,6 +30,14 @@ namespace DraleTix
         }
 
 
+        /// <summary>
+        /// A new renderer with its defaults.
+        /// </summary>
+        public EVR()
+        {
+            setMembers();
+        }
+
         #region IDisposable Members
         private void kill()
         {

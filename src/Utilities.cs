@@ -81,7 +81,7 @@ namespace DraleTix
             return GetPinDir(pFilter, ppPin, wantedPinDir, null);
         }
 
-        public static unsafe Bitmap GetBitmapFrom(BITMAPINFOHEADER* pDib, DsRect srcR)
+        public static unsafe Bitmap GetBitmapFrom(BITMAPINFOHEADER* pDib, dsRect srcR)
         {
             return GetBitmapFrom(pDib, srcR, null);
         }

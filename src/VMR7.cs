@@ -27,6 +27,14 @@ namespace DraleTix
                         // old pointer.
                         filterName = (char*)Marshal.StringToCoTaskMemUni("Video Mixing Renderer 7").ToPointer();
                 }
+                /// <summary>
+                /// A new renderer with its defaults.
+                /// </summary>
+                public VMR7()
+                {
+                        setMembers();
+                }
+
                 #region IDisposable Members
                 private void kill()
                 {
