@@ -394,19 +394,18 @@ namespace DraleTix
         public int right;
 
         /// <summary>
-        /// Inclusive edges: left 10, right 19 gives Width 10.
+        /// Exclusive right and bottom, as in a RECT: left 10, right 20 gives Width 10.
         /// </summary>
         public static void Copy(ref System.Drawing.Rectangle dstRECT, dsRect srcRect)
         {
             dstRECT.X = srcRect.left;
             dstRECT.Y = srcRect.top;
-            dstRECT.Width = srcRect.right - srcRect.left + 1;
-            dstRECT.Height = srcRect.bottom - srcRect.top + 1;
+            dstRECT.Width = srcRect.right - srcRect.left;
+            dstRECT.Height = srcRect.bottom - srcRect.top;
         }
 
         /// <summary>
-        /// Rectangle.Right and Bottom are exclusive, so X 10, Width 10 gives right 20, one more
-        /// than the inverse Copy expects.
+        /// Rectangle.Right and Bottom are exclusive, as a RECT's right and bottom are.
         /// </summary>
         public static void Copy(dsRect dstRECT, ref System.Drawing.Rectangle srcRect)
         {

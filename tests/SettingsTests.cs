@@ -61,6 +61,21 @@ namespace DraleTix.Tests
         }
 
         [Fact]
+        public void RectangleRoundTripsThroughDsRect()
+        {
+            Rectangle rectangle = new Rectangle(10, 20, 30, 40);
+            dsRect ds = new dsRect();
+            dsRect.Copy(ds, ref rectangle);
+            Rectangle back = new Rectangle();
+            dsRect.Copy(ref back, ds);
+            Assert.Equal(rectangle, back);
+
+            dsRect.Copy(ds, 1, 2, 11, 22);
+            dsRect.Copy(ref back, ds);
+            Assert.Equal(new Rectangle(2, 1, 20, 10), back);
+        }
+
+        [Fact]
         public void NormRectIsSetAndCopied()
         {
             NormRect set = new NormRect();
