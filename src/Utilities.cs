@@ -62,9 +62,8 @@ namespace DraleTix
         public static unsafe string GetErrorMessage(int hr)
         {
 
-            // 512 bytes are allocated and the same 512 is passed as the buffer size to a wide-char
-            // call.
-            IntPtr strBuf = Marshal.AllocCoTaskMem(512);
+            // Room for 512 wide characters, the buffer size passed to the wide-char call.
+            IntPtr strBuf = Marshal.AllocCoTaskMem(512 * sizeof(char));
             AMGetErrorTextW(hr, (char*)strBuf.ToPointer(), 512);
 
             string result = Marshal.PtrToStringUni(strBuf);
@@ -177,9 +176,10 @@ namespace DraleTix
             try
             {
                 string eltName = reader.Name;
-                // A nested element with the same name ends the loop at its own end tag, not the
-                // outer one.
-                while (!(reader.Name.Equals(eltName) && (reader.NodeType == XmlNodeType.EndElement || (reader.NodeType == XmlNodeType.Element && reader.IsEmptyElement))))
+                int depth = reader.Depth;
+                // Only the end tag at the element's own depth ends the loop, not a nested one of
+                // the same name.
+                while (!(reader.Depth == depth && reader.Name.Equals(eltName) && (reader.NodeType == XmlNodeType.EndElement || (reader.NodeType == XmlNodeType.Element && reader.IsEmptyElement))))
                     reader.Read();
                 reader.Read();
             }
