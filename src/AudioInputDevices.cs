@@ -120,7 +120,7 @@ namespace DraleTix
         // Dispose pattern adapted from 
         // http://msdn.microsoft.com/library/en-us/cpgenref/html/cpconfinalizedispose.asp?frame=true
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
         }
         // Most derived type implemented

@@ -330,11 +330,11 @@ namespace DraleTix
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // Both branches free the same buffer; it is unmanaged memory, so finalization must
             // release it too.
-            if (A_0)
+            if (disposing)
             {
                 /* Dispose code */
                 _freeCompressedImageBuffer();

@@ -172,11 +172,11 @@ namespace DraleTix
         // Dispose pattern adapted from 
         // http://msdn.microsoft.com/library/en-us/cpgenref/html/cpconfinalizedispose.asp?frame=true
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // Both paths call freeResources, so it must work without managed objects during
             // finalization.
-            if (A_0 == true)
+            if (disposing == true)
             {
                 /* Dispose code */
                 freeResources();

@@ -49,11 +49,11 @@ namespace DraleTix
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
             // The base dispose runs in finally, so its resources are released even if the reset
             // throws.
-            if (A_0 == true)
+            if (disposing == true)
             {
                 /* Dispose code */
                 try

@@ -191,9 +191,9 @@ namespace DraleTix
         {
         }
 
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 /* Dispose code */
                 releaseResources();
@@ -514,10 +514,10 @@ namespace DraleTix
         // Dispose pattern adapted from 
         // http://msdn.microsoft.com/library/en-us/cpgenref/html/cpconfinalizedispose.asp?frame=true
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
 
-            if (A_0)
+            if (disposing)
             {
                 /* Dispose code */
                 releaseManaged();

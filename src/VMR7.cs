@@ -41,12 +41,12 @@ namespace DraleTix
                         setMembers();
                 }
                 [HandleProcessCorruptedStateExceptions]
-                protected override void Dispose(bool A_0)
+                protected override void Dispose(bool disposing)
                 {
                         // On dispose and finalize alike, members are reset before the base
                         // releases its resources; the finally block runs the base even if the
                         // reset throws.
-                        if (A_0 == true)
+                        if (disposing == true)
                         {
                                 try
                                 {

@@ -41,11 +41,11 @@ namespace DraleTix
                         setMembers();
                 }
                 [HandleProcessCorruptedStateExceptions]
-                protected override void Dispose(bool A_0)
+                protected override void Dispose(bool disposing)
                 {
                         // Members are reset first, and the finally block runs the base dispose
                         // even if that throws.
-                        if (A_0 == true)
+                        if (disposing == true)
                         {
                                        try
                                         {
