@@ -229,11 +229,7 @@ namespace DraleTix
         static string XMLelm_deviceId = "DeviceId";
         static string XMLelm_codec = "Codec";
         static string XMLelm_presetName = "EncoderPreset";
-        /// <summary>
-        /// The XML name differs from the field name; Save writes highLevelControlWithPreset under
-        /// "highLevelControlWithPreset".
-        /// </summary>
-        static string XMLelm_lowLatencyControlWithPreset = "highLevelControlWithPreset";
+        static string XMLelm_highLevelControlWithPreset = "highLevelControlWithPreset";
 
         static string XMLelm_bitrate = "BitRate";
         static string XMLelm_rcMode = "RcMode";
@@ -346,7 +342,6 @@ namespace DraleTix
         /// </summary>
         public void Save(XmlWriter writer, string ofAttribute)
         {
-            Exception ecx = null;
             try
             {
                 writer.WriteStartElement(B264Parameters.XmlElm_B264Parameters);
@@ -359,7 +354,7 @@ namespace DraleTix
                 Utilities.WriteElement(writer, XMLelm_presetName, encoderPreset.ToString());
 
                 writer.WriteComment("highLevelControlWithPreset: if true only Codec and EcoderPreset are used");
-                Utilities.WriteElement(writer, XMLelm_lowLatencyControlWithPreset, highLevelControlWithPreset);
+                Utilities.WriteElement(writer, XMLelm_highLevelControlWithPreset, highLevelControlWithPreset);
 
                 writer.WriteComment("RcMode: CONSTQP / VBR / CBR / VBR_MINQP / _2_PASS_QUALITY / _2_PASS_FRAMESIZE_CAP / _2_PASS_VBR");
                 writer.WriteComment("QP (used w CONSTQP or as initial value): low: high quality & BitRate, high: low quality & BitRate, default=28(?)");
@@ -374,9 +369,8 @@ namespace DraleTix
             }
             catch (Exception ex)
             {
-                ecx = ex;
                 // Rethrowing the captured object restarts its stack trace at this line.
-                throw ecx;
+                throw ex;
             }
         }
 
