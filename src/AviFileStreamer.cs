@@ -32,7 +32,7 @@ namespace DraleTix
         /// <summary>Compressor for Bayer</summary>
         private DSBayerCompressors _m_BayerCompressor;
         /// <summary>The compressor name</summary>
-        private string _m_fsfileName;
+        private string _m_CompressorName;
         /// <summary>Flag to tell if encoding a period and cut folloing dts to close gap duration</summary>
         private bool _m_EncoderRespectTimeGap;
         unsafe private IGraphBuilder* pIGraphBuilder;
@@ -156,11 +156,11 @@ namespace DraleTix
         {
             set
             {
-                _m_fsfileName = value;
+                _m_CompressorName = value;
             }
             get
             {
-                return _m_fsfileName;
+                return _m_CompressorName;
             }
         }
 
@@ -257,8 +257,8 @@ namespace DraleTix
             _m_BayerCompressor = DSBayerCompressors.none;
             _m_hHeap = System.IntPtr.Zero;
             _CompressedDIB = System.IntPtr.Zero;
-            pIGraphBuilder = (IGraphBuilder*)0;
-            pIMediaControl = (IMediaControl*)0; ;
+            pIGraphBuilder = null;
+            pIMediaControl = null;
             _m_PixelFormat = DSPixelFormatGenICam.RGBA8Packed;
             // Flipping is on by default, as DIB rows are usually stored bottom-up.
             _m_isFlipVertically = true;
